@@ -22,7 +22,7 @@ namespace Flow.Enhancements.SoundResearch.Tests
 
         public SoundResearchClientTests()
         {
-            typeof(SoundResearchClient).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetClient();
             RenderDevice.Plugged.Clear();
             SmartAudioConfiguration.Instance.IsISST = false;
             SmartAudioConfiguration.Instance.EnabledHeadPhoneOffload = false;
@@ -34,6 +34,11 @@ namespace Flow.Enhancements.SoundResearch.Tests
         public void Dispose()
         {
             Trace.Listeners.Remove(_listener);
+        }
+
+        private static void ForgetClient()
+        {
+            typeof(SoundResearchClient).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         private SoundResearchClient StartWithSpeakersAndHeadphones()
@@ -68,7 +73,7 @@ namespace Flow.Enhancements.SoundResearch.Tests
             first.ChangeOperatingMode(OpModes.Movie);
             first.ToggleEnhancements(false);
 
-            typeof(SoundResearchClient).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetClient();
             SoundResearchClient client = new SoundResearchClient(AudioEndpointRepository.RenderEndpointType.InternalSpeakers);
 
             Assert.NotEqual(IntPtr.Zero, client.CurrentApoComHandle);
