@@ -159,6 +159,12 @@ namespace Flow.Enhancements.SoundResearch
                                         break;
                                     }
                                 }
+                                // With no supported endpoint of this kind, a zero handle keeps the
+                                // index for EndpointInitiailize to reopen later.
+                                if (_apoComHandleList.Count == index)
+                                {
+                                    _apoComHandleList.Add(IntPtr.Zero);
+                                }
                             }
                             else
                             {
@@ -166,8 +172,7 @@ namespace Flow.Enhancements.SoundResearch
                                 _apoComHandleList.Add(SEAPOCOMAPI.InitializeEx(index.ToString(), null, false, false));
                             }
 
-                            // Reads back the handle at this index, so an entry must have been
-                            // added for it during this pass.
+                            // Reads back the handle added at this index during this pass.
                             FlowLog.Log("SoundResearchClient::SoundResearchClient()", Severity.Info, "InitializeEx _apoComHandleList[" + index + "] = " + _apoComHandleList[index].ToString() + ", Device ID =" + idValue);
                         }
 
@@ -464,12 +469,12 @@ namespace Flow.Enhancements.SoundResearch
                 SEAPOCOMAPI.SetIOConfig(_apoComHandleList[0], _currentIoConfig, IsUSBHeadSet);
                 SEAPOCOMAPI.SetContentType(_apoComHandleList[1], _currentEnhMode, IsUSBHeadSet);
                 SEAPOCOMAPI.SetIOConfig(_apoComHandleList[1], _currentIoConfig, IsUSBHeadSet);
-                // For a USB output, the handle at index 2, the first USB device added, also gets
-                // the same settings.
+                // For a USB output, the current handle, that USB device's or the speaker one for
+                // an unknown id, also gets the same settings.
                 if (epType == AudioEndpointRepository.RenderEndpointType.SRUSBDevice)
                 {
-                    SEAPOCOMAPI.SetContentType(_apoComHandleList[2], _currentEnhMode, IsUSBHeadSet);
-                    SEAPOCOMAPI.SetIOConfig(_apoComHandleList[2], _currentIoConfig, IsUSBHeadSet);
+                    SEAPOCOMAPI.SetContentType(CurrentApoComHandle, _currentEnhMode, IsUSBHeadSet);
+                    SEAPOCOMAPI.SetIOConfig(CurrentApoComHandle, _currentIoConfig, IsUSBHeadSet);
                 }
 
                 // Sends the content type to the current handle once more and refreshes

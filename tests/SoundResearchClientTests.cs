@@ -84,6 +84,20 @@ namespace Flow.Enhancements.SoundResearch.Tests
         }
 
         [Fact]
+        public void Start_OnISSTWithoutSpeakers_OpensThemOnTheNextOutputChange()
+        {
+            SmartAudioConfiguration.Instance.IsISST = true;
+            SoundResearchClient client = new SoundResearchClient(AudioEndpointRepository.RenderEndpointType.InternalSpeakers);
+            RenderDevice.Plugged.Add(_speakers);
+            RenderDevice.Plugged.Add(_headphones);
+
+            client.ChangeCurrentEndpoint(AudioEndpointRepository.RenderEndpointType.InternalSpeakers);
+
+            Assert.Equal(SoundResearchValues.IoTypeInternal, IoConfigOf(client.CurrentApoComHandle));
+            Assert.True(client.IsEnhancementsEnabled);
+        }
+
+        [Fact]
         public void IsSoundResearchInstalled_IsFalseWithoutTheEngineFile()
         {
             Assert.False(SoundResearchClient.IsSoundResearchInstalled());
@@ -172,11 +186,13 @@ namespace Flow.Enhancements.SoundResearch.Tests
             SoundResearchClient client = StartWithSpeakersAndHeadphones();
             IntPtr speakerHandle = client.CurrentApoComHandle;
             client.ChangeCurrentEndpoint(AudioEndpointRepository.RenderEndpointType.Headphones);
+            SEAPOCOMAPI.SetUserParameter(speakerHandle, 0, 0, false);
 
             client.ChangeCurrentEndpoint(AudioEndpointRepository.RenderEndpointType.SRUSBDevice);
 
             Assert.Equal(speakerHandle, client.CurrentApoComHandle);
             Assert.Equal(SoundResearchValues.IoTypeInternal, IoConfigOf(speakerHandle));
+            Assert.False(client.IsEnhancementsEnabled);
         }
 
         [Fact]
