@@ -469,12 +469,14 @@ namespace Flow.Enhancements.SoundResearch
                 SEAPOCOMAPI.SetIOConfig(_apoComHandleList[0], _currentIoConfig, IsUSBHeadSet);
                 SEAPOCOMAPI.SetContentType(_apoComHandleList[1], _currentEnhMode, IsUSBHeadSet);
                 SEAPOCOMAPI.SetIOConfig(_apoComHandleList[1], _currentIoConfig, IsUSBHeadSet);
-                // For a USB output, the current handle, that USB device's or the speaker one for
-                // an unknown id, also gets the same settings.
+                // For a USB output, each USB handle, from index 2 on, also gets the same settings.
                 if (epType == AudioEndpointRepository.RenderEndpointType.SRUSBDevice)
                 {
-                    SEAPOCOMAPI.SetContentType(CurrentApoComHandle, _currentEnhMode, IsUSBHeadSet);
-                    SEAPOCOMAPI.SetIOConfig(CurrentApoComHandle, _currentIoConfig, IsUSBHeadSet);
+                    for (int usbIndex = 2; usbIndex < _apoComHandleList.Count; ++usbIndex)
+                    {
+                        SEAPOCOMAPI.SetContentType(_apoComHandleList[usbIndex], _currentEnhMode, IsUSBHeadSet);
+                        SEAPOCOMAPI.SetIOConfig(_apoComHandleList[usbIndex], _currentIoConfig, IsUSBHeadSet);
+                    }
                 }
 
                 // Sends the content type to the current handle once more and refreshes
