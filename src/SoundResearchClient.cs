@@ -421,7 +421,7 @@ namespace Flow.Enhancements.SoundResearch
 
                 if (epType == AudioEndpointRepository.RenderEndpointType.LineOut)
                 {
-                    SEAPOCOMAPI.SetIOConfig(CurrentApoComHandle, "LineOut", IsUSBHeadSet);
+                    SEAPOCOMAPI.SetIOConfig(CurrentApoComHandle, SoundResearchValues.IoTypeLineOut, IsUSBHeadSet);
                 }
                 else
                 {
